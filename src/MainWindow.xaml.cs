@@ -94,6 +94,7 @@ namespace Cyrenex.Apps.CamlBuilder
 
         private void closeAdd_MouseUp(object sender, RoutedEventArgs e)
         {
+            AddViewer.Visibility = Visibility.Collapsed;
         }
 
         private void tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -172,7 +173,7 @@ namespace Cyrenex.Apps.CamlBuilder
 
         private void btnRegister_Click(object sender, RoutedEventArgs e)
         {
-            RegistrationForm form = this.Model.Form;
+            Registration form = this.Model.Form;
             this.Model.SaveRegistration();
         }
 

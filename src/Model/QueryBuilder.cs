@@ -75,6 +75,8 @@ namespace Cyrenex.Apps.CamlBuilder.Model
             if (conditions != null && conditions.Count > 0)
             {
                 int i = 0;
+                // The last valid condition: its ComparisonOperator joins it to the next valid one.
+                WhereCondition previous = null;
                 foreach (WhereCondition wc in conditions)
                 {
                     // Invalid conditions are skipped and do not advance the counter used for
@@ -135,9 +137,10 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                         //if there is more than one condition add the comparison operator before it
                         if (i >= 2)
                         {
-                            whereString.Insert(0, "<" + conditions[i - 2].ComparisonOperator + ">");
-                            whereString.Append("</" + conditions[i - 2].ComparisonOperator + ">");
+                            whereString.Insert(0, "<" + previous.ComparisonOperator + ">");
+                            whereString.Append("</" + previous.ComparisonOperator + ">");
                         }
+                        previous = wc;
                     }
                 }
             }

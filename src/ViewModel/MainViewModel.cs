@@ -7,6 +7,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
     using System.Linq;
     using System.Net;
     using Cyrenex.Apps.CamlBuilder.Common;
+    using Cyrenex.Apps.CamlBuilder.Forms;
     using Cyrenex.Apps.CamlBuilder.Model;
     using System.ComponentModel;
     using FluentValidation;

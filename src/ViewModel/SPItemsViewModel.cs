@@ -64,7 +64,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
             App.Connection.SiteUrl = node.SiteUrl;
 
             // Site nodes have no fields, so only list nodes load them.
-            if (node.NodeType != NodeType.Folder) // Fields can exist for List
+            if (node.NodeType != NodeType.WEB) // Fields can exist for List
             {
                 Query.IsInProgress = true;
 
@@ -158,7 +158,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
             {
                 try
                 {
-                    if (node.NodeType == NodeType.Folder)
+                    if (node.NodeType == NodeType.WEB)
                     {
                         // The children are appended to the node's own ChildNodes.
                         this.LoadWebAndLists(node.ChildNodes, node);
