@@ -67,19 +67,16 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
         }
 
         /// <summary>
-        /// Puts the row right after afterRow (first when there is none); a row of another model's
-        /// rows is not this model's to follow.
+        /// Puts a new row right after afterRow (first when there is none), and its part at the same
+        /// place of the query's collection.
         /// </summary>
         private static void Insert<TRow, TPart>(ObservableCollection<TRow> rows, ObservableCollection<TPart> parts, TRow afterRow, Func<TRow> newRow, Func<TRow, TPart> part)
             where TRow : class
         {
             var index = afterRow == null ? 0 : rows.IndexOf(afterRow) + 1;
-            if (index > 0 || afterRow == null)
-            {
-                var row = newRow();
-                rows.Insert(index, row);
-                parts.Insert(index, part(row));
-            }
+            var row = newRow();
+            rows.Insert(index, row);
+            parts.Insert(index, part(row));
         }
 
         /// <summary>
@@ -90,14 +87,11 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
             where TRow : class
         {
             var index = rows.IndexOf(row);
-            if (index >= 0)
+            rows.RemoveAt(index);
+            parts.RemoveAt(index);
+            if (rows.Count == 0)
             {
-                rows.RemoveAt(index);
-                parts.RemoveAt(index);
-                if (rows.Count == 0)
-                {
-                    Insert(rows, parts, null, newRow, part);
-                }
+                Insert(rows, parts, null, newRow, part);
             }
         }
     }

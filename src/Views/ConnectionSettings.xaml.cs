@@ -74,17 +74,13 @@ namespace Cyrenex.Apps.CamlBuilder.Views
         }
 
         /// <summary>
-        /// Saves the connections and sends them to the main window's site box. Only an absolute
-        /// site URL is kept, since the tree joins server-relative URLs to its scheme and host.
+        /// Saves the connections and sends them to the main window's site box.
         /// </summary>
         private void Save(IEnumerable<Connection> connections)
         {
             var saved = connections.ToObservableCollection();
-            if (saved.All(c => Uri.IsWellFormedUriString(c.SiteUrl, UriKind.Absolute)))
-            {
-                ConnectionHub.SaveConnectionsToXml(saved);
-                Messenger.Default.Send(new ConnectionsChanged() { Connections = saved });
-            }
+            ConnectionHub.SaveConnectionsToXml(saved);
+            Messenger.Default.Send(new ConnectionsChanged() { Connections = saved });
         }
     }
 }
