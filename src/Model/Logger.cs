@@ -18,8 +18,8 @@ namespace Cyrenex.Apps.CamlBuilder.Model
         // Singleton implementation
         private static Logger instance = null;
         /// <summary>
-        /// This listener is the one removed on Dispose. Close leaves it registered in
-        /// Trace.Listeners.
+        /// This listener is the one removed on Dispose, and so on rollover. Close leaves it
+        /// registered in Trace.Listeners.
         /// </summary>
         private TextWriterTraceListener writer = null;
         private int errorCount = 0;
@@ -68,14 +68,14 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                 if (!directoryInfo.Exists)
                     directoryInfo.Create();
 
-                // The newest creation time of any file in the folder marks the current log period.
-                // Files of every name count, not only logs.
+                // The day of the newest creation time of any file in the folder marks the current
+                // log period. Files of every name count, not only logs.
                 FileInfo[] files = directoryInfo.GetFiles();
                 foreach (FileInfo fileInfo in files)
                 {
                     if (lastCreatedFileTimestamp < fileInfo.CreationTime)
                     {
-                        lastCreatedFileTimestamp = fileInfo.CreationTime;
+                        lastCreatedFileTimestamp = fileInfo.CreationTime.Date;
                     }
                 }
             }
@@ -87,7 +87,7 @@ namespace Cyrenex.Apps.CamlBuilder.Model
             }
             else if (lastCreatedFileTimestamp.AddDays(logDaysInOneFile) <= DateTime.Today)
             {
-                lastCreatedFileTimestamp = lastCreatedFileTimestamp.AddDays(logDaysInOneFile);
+                lastCreatedFileTimestamp = DateTime.Today;
             }
             // The Instance getter compares this value against today to decide when to start a new
             // file.
@@ -116,9 +116,9 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                     instance = new Logger();
                 else if (instance.LastLoggingInitiated.AddDays(logDaysInOneFile) <= DateTime.Today)
                 {
-                    // Close calls Trace.Close, which closes every registered trace listener before
-                    // the replacement logger adds its own.
-                    instance.Close();
+                    // Dispose removes and closes this logger's listener before the replacement
+                    // logger adds its own.
+                    instance.Dispose();
                     instance = new Logger();
                 }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Security;
 using System.Text;
 using Microsoft.SharePoint.Client;
 using Newtonsoft.Json.Linq;
@@ -94,7 +95,7 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                         }
                         else
                         {
-                            string value = wc.FieldValue;
+                            string value = SecurityElement.Escape(wc.FieldValue);
                             string type = wc.Field.FieldType;
                             
                             switch (wc.Field.FieldType)
@@ -131,7 +132,7 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                                         value = "0";
                                     break;
                             }
-                            whereString.AppendFormat(string.Format(condition, wc.Operator, wc.Field.InternalName,includeTime,type,value,wc.Operator));
+                            whereString.Append(string.Format(condition, wc.Operator, wc.Field.InternalName,includeTime,type,value,wc.Operator));
                         }
 
                         //if there is more than one condition add the comparison operator before it
@@ -272,11 +273,11 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                     // appended, even if none of the scope branches matched.
                     if (!string.IsNullOrEmpty(options.SubFolder) && options.QueryInSubFolder)
                     {
-                        if (options.QueryOnlyFilesInAllSubFolders || options.QueryOnlyFoldersInAllSubFolders)
+                        if (options.QueryOnlyFilesInAllSubFolders)
                         {
                             viewAttrib = "<ViewAttributes Scope='Recursive' />";
                         }
-                        else if (options.QueryFilesAndFoldersInAllSubFolders)
+                        else if (options.QueryFilesAndFoldersInAllSubFolders || options.QueryOnlyFoldersInAllSubFolders)
                         {
                             viewAttrib = "<ViewAttributes Scope='RecursiveAll' />";
                         }
@@ -324,13 +325,11 @@ namespace Cyrenex.Apps.CamlBuilder.Model
 
             if (!string.IsNullOrEmpty(queryOptions.SubFolder) && queryOptions.QueryInSubFolder)
             {
-                if (queryOptions.QueryOnlyFilesInAllSubFolders ||   
-                    queryOptions.QueryOnlyFoldersInAllSubFolders ||
-                    queryOptions.QueryOnlyFoldersInSubFolder)
+                if (queryOptions.QueryOnlyFilesInAllSubFolders)
                 {
                     viewStart = "<View Scope='Recursive'>";
                 }
-                else if (queryOptions.QueryFilesAndFoldersInAllSubFolders)
+                else if (queryOptions.QueryFilesAndFoldersInAllSubFolders || queryOptions.QueryOnlyFoldersInAllSubFolders)
                 {
                     viewStart = "<View Scope='RecursiveAll'>";
                 }

@@ -42,7 +42,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
             get { return this.isExternalList; }
             set 
             { 
-                this.isExternalList = !value; 
+                this.isExternalList = value; 
                 
                 NotifyPropertyChanged("IsExternalList");
             }

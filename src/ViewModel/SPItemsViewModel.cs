@@ -227,9 +227,8 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
                 else
                 {
                     Logger.Instance.Log(LogMessageType.Error, t1.Exception);
+                    Query.IsInProgress = false;
                 }
-
-                Query.IsInProgress = false;
             });
         }
 

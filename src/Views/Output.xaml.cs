@@ -61,9 +61,9 @@ namespace Cyrenex.Apps.CamlBuilder.Views
 
         private void btnExportAll_Click(object sender, RoutedEventArgs e)
         {
-            // Generated samples use "\n" line breaks; replacing with "\r\n" at the end gives
-            // Windows line endings in the exported file.
-            Util.OpenFile(String.Format("//CAML Query \r\n{0} \n {1} {2} \n {3} \n {4} \n {5}",
+            // Generated samples and the header use "\n" line breaks; replacing with "\r\n" at the end
+            // gives Windows line endings in the exported file.
+            Util.OpenFile(String.Format("//CAML Query \n{0} \n {1} {2} \n {3} \n {4} \n {5}",
                 Model.Query.QueryOutput,
                 Model.Query.ClientOMCodeSyntax,
                 Model.Query.JSClientOMCodeSyntax,
@@ -87,7 +87,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
                 switch ((lbMode.SelectedItem as ListBoxItem).Content.ToString())
                 {
                     case "CAML":
-                        _text = "//CAML Query \r\n" + Model.Query.QueryOutput;
+                        _text = "//CAML Query \n" + Model.Query.QueryOutput;
                         _fileName = "CAML Query Syntax";
                         break;
                     case "Server OM":
@@ -116,7 +116,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
             }
             else
             {
-                _text = _text = "//CAML Query \r\n" + Model.Query.QueryOutput;
+                _text = _text = "//CAML Query \n" + Model.Query.QueryOutput;
                 _fileName = "CAML Query Syntax";
             }
             Util.OpenFile(_text.Replace("\n", "\r\n"), "txt", _fileName);

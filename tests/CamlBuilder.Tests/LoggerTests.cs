@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -12,6 +13,11 @@ namespace Cyrenex.Apps.CamlBuilder.Tests
         public void InfoLineAndExceptionLandInTheDailyFile()
         {
             var marker = Guid.NewGuid().ToString();
+            var current = Logger.Instance;
+            var listeners = Trace.Listeners.Count;
+            current.LastLoggingInitiated = DateTime.Today.AddDays(-1);
+            Assert.NotSame(current, Logger.Instance);
+            Assert.Equal(listeners, Trace.Listeners.Count);
             Logger.Instance.Log(LogMessageType.Info, "Started " + marker, "StartupHandler");
             Logger.Instance.Log(LogMessageType.Error, new InvalidOperationException("Failed " + marker));
 

@@ -124,6 +124,15 @@ namespace Cyrenex.Apps.CamlBuilder.Tests
             Assert.Equal(new[] { "Q1.docx" }, Names(query));
 
             query.WhereCondition.Clear();
+            query.QueryOptions.QueryOnlyFilesInSubFolder = false;
+            query.QueryOptions.QueryOnlyFoldersInSubFolder = true;
+            Assert.Equal(new[] { "Archive" }, Names(query));
+            query.QueryOptions.QueryOnlyFoldersInSubFolder = false;
+            query.QueryOptions.QueryOnlyFoldersInAllSubFolders = true;
+            query.QueryOptions.SubFolder = "/sites/demo/Shared Documents";
+            Assert.Equal(new[] { "Reports", "Archive" }, Names(query));
+            Assert.Contains("<ViewAttributes Scope='RecursiveAll' />", query.WebServiceCodeSyntax);
+
             query.QueryOptions.ClearPropertyValues();
             query.QueryOptions.FileAndFolderOptions = true;
             query.QueryOptions.QueryFilesAndFoldersInAllFolders = true;
@@ -157,6 +166,9 @@ namespace Cyrenex.Apps.CamlBuilder.Tests
             query.WhereCondition.Add(new WhereCondition { Field = Sample.Field("Projects", "Active"), Operator = "Eq" });
             Assert.Contains("<Or>\n      <Eq>\n        <FieldRef Name=\"Status\" />\n        <Value Type=\"Choice\">Completed</Value>", query.QueryOutput);
             Assert.Contains("<Value Type=\"Boolean\">0</Value>", query.QueryOutput);
+
+            status.FieldValue = "R&D {draft}";
+            Assert.Contains("<Value Type=\"Choice\">R&amp;D {draft}</Value>", query.QueryOutput);
         }
     }
 }

@@ -54,11 +54,11 @@ namespace Cyrenex.Apps.CamlBuilder.Tests
             Assert.Equal(query.AllFields, fields.AllFields);
             Assert.Equal(string.Empty, query.QueryOutput);
             Assert.Null(output.Data);
-            Assert.False(options.IsExternalList);
+            Assert.True(options.IsExternalList);
 
             query.SelectedList.ListTemplateID = 100;
             Messenger.Default.Send(new ListChanged());
-            Assert.True(options.IsExternalList);
+            Assert.False(options.IsExternalList);
         }
 
         [Fact]
