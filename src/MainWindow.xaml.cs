@@ -8,7 +8,6 @@ using Cyrenex.Apps.CamlBuilder.ViewModel;
 using System.Diagnostics;
 
 using Window = Elysium.Controls.Window;
-using Cyrenex.Apps.CamlBuilder.Forms;
 
 namespace Cyrenex.Apps.CamlBuilder
 {
@@ -31,7 +30,7 @@ namespace Cyrenex.Apps.CamlBuilder
             InitializeComponent();
             // The tree and its splitter stay hidden until a connection is chosen and Connect
             // succeeds in starting.
-            treeview.Visibility = (splitter).Visibility = Visibility.Hidden;
+            treeview.Visibility = splitter.Visibility = Visibility.Hidden;
         }
 
         private void btnConnect_Click(object sender, RoutedEventArgs e)
@@ -50,15 +49,14 @@ namespace Cyrenex.Apps.CamlBuilder
                 // against the newly chosen site.
                 App.AssignConnection(selectedConn);
                 Model.TriggerConnect();
-                treeview.Visibility = (splitter).Visibility = Visibility.Visible;
+                treeview.Visibility = splitter.Visibility = Visibility.Visible;
             }
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var query = new Query();
             // Each load replaces the DataContext with a new view model holding an empty Query.
-            DataContext = new MainViewModel { Query = query };
+            DataContext = new MainViewModel { Query = new Query() };
 
         }
 
@@ -173,7 +171,6 @@ namespace Cyrenex.Apps.CamlBuilder
 
         private void btnRegister_Click(object sender, RoutedEventArgs e)
         {
-            Registration form = this.Model.Form;
             this.Model.SaveRegistration();
         }
 

@@ -29,13 +29,12 @@ namespace Cyrenex.Apps.CamlBuilder.Views
 
         private void btnExport_Click(object sender, RoutedEventArgs e)
         {
-            DataGrid _grid = this.dgResults;
             // Copy only takes selected cells, so every cell is selected first and the selection
             // cleared after, leaving the grid as the user saw it.
-            _grid.SelectAllCells();
-            _grid.ClipboardCopyMode = DataGridClipboardCopyMode.IncludeHeader;
-            ApplicationCommands.Copy.Execute(null, _grid);
-            _grid.UnselectAllCells();
+            this.dgResults.SelectAllCells();
+            this.dgResults.ClipboardCopyMode = DataGridClipboardCopyMode.IncludeHeader;
+            ApplicationCommands.Copy.Execute(null, this.dgResults);
+            this.dgResults.UnselectAllCells();
             // The CSV text is read back from the clipboard that the Copy command just filled, so
             // the header row is included and the user's clipboard is overwritten.
             var res = (String)Clipboard.GetData(DataFormats.CommaSeparatedValue);
@@ -116,7 +115,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
             }
             else
             {
-                _text = _text = "//CAML Query \n" + Model.Query.QueryOutput;
+                _text = "//CAML Query \n" + Model.Query.QueryOutput;
                 _fileName = "CAML Query Syntax";
             }
             Util.OpenFile(_text.Replace("\n", "\r\n"), "txt", _fileName);

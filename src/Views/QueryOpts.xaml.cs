@@ -45,7 +45,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
             else
             {
                 this.tbRowLimit.Visibility = Visibility.Hidden;
-                ((QueryOptionsViewModel)this.DataContext).Query.QueryOptions.RowLimit = 0;
+                Model.Query.QueryOptions.RowLimit = 0;
             }
         }
 
@@ -62,7 +62,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
             {
                 this.spRootFile.Visibility = Visibility.Hidden;
                 Model.Query.QueryOptions.QueryFilesAndFoldersInRootFolder = false;
-            };
+            }
         }
 
         private void PreviewTextInputHandler(object sender, TextCompositionEventArgs e)

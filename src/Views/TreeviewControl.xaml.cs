@@ -43,7 +43,7 @@ namespace Cyrenex.Apps.CamlBuilder.Views
             // must not change the selected list.
             if (tn != null && !tn.Name.Equals("Loading..."))
             {
-                Vm.Query.SelectedList = tn; ;
+                Vm.Query.SelectedList = tn;
                 // Folder options are shown, and all-folder querying switched on, only when a
                 // library is selected; any other node turns both off.
                 Vm.Query.IsFileAndFolderOptionsVisible  = Vm.Query.QueryOptions.QueryFilesAndFoldersInAllFolders = (tn.NodeType == NodeType.LIBRARY);
