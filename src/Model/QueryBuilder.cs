@@ -105,7 +105,7 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                                     // rewritten to the "yyyy-MM-ddTHH:mm:ssZ" pattern; an
                                     // unparsable value is passed through unchanged.
                                     includeTime = "IncludeTimeValue='false'";
-                                    DateTime dt = new DateTime();
+                                    DateTime dt;
                                     if (DateTime.TryParse(wc.FieldValue, out dt))
                                     {
                                         value = dt.ToString("yyyy-MM-ddTHH:mm:ssZ");
@@ -121,12 +121,12 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                                     }
                                     break;
                                 case "Boolean":
-                                    bool b = false;
+                                    bool b;
                                     // "true" maps to "1". Anything else, including empty or
                                     // unparsable text, maps to "0".
                                     if (!string.IsNullOrEmpty(value) && bool.TryParse(value, out b))
                                     {
-                                        value = b == true ? "1" : "0";
+                                        value = b ? "1" : "0";
                                     }
                                     else
                                         value = "0";
@@ -177,10 +177,9 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                         }
                         else
                         {
-                            // Argument {0} is not referenced, so only the option value is written.
-                            // The existing conditions and the new filter are then combined under a
+                            // The existing conditions and the new filter are combined under a
                             // single And.
-                            whereString.AppendFormat("<Eq><FieldRef Name='FSObjType' /><Value Type='Integer'>{1}</Value></Eq>", whereString.ToString(), optionsString);
+                            whereString.AppendFormat("<Eq><FieldRef Name='FSObjType' /><Value Type='Integer'>{0}</Value></Eq>", optionsString);
                             
                             whereString.Insert(0, "<And>");
                             whereString.Append("</And>");
@@ -212,8 +211,8 @@ namespace Cyrenex.Apps.CamlBuilder.Model
                 {
                     // Any sort order other than Ascending emits Ascending='FALSE'. Ascending omits
                     // the attribute, because ascending is the default.
-                    orderByString.AppendFormat(obc.SortOrder != SortOrder.Ascending.ToString() ? string.Format("<FieldRef Name='{0}' Ascending='{1}' />",
-                                                obc.Field.InternalName, false.ToString().ToUpper()) 
+                    orderByString.Append(obc.SortOrder != SortOrder.Ascending.ToString() ? string.Format("<FieldRef Name='{0}' Ascending='FALSE' />",
+                                                obc.Field.InternalName) 
                                               : string.Format("<FieldRef Name='{0}' />",
                                                 obc.Field.InternalName));
                 }
