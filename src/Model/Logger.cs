@@ -62,7 +62,7 @@ namespace Cyrenex.Apps.CamlBuilder.Model
             logDaysInOneFile = 1;
 
             // Get the Log Days In One File
-            if (Int32.TryParse(Resources.Log_DaysInOneFile.ToString(), out logDaysInOneFile))
+            if (Int32.TryParse(Resources.Log_DaysInOneFile, out logDaysInOneFile))
             {
                 DirectoryInfo directoryInfo = new DirectoryInfo(LogFolderPath);
                 if (!directoryInfo.Exists)

@@ -593,7 +593,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
         private string VerificationCode { get; set; }
 
         /// <summary>
-        /// Selves the validate.
+        /// Validates the registration form.
         /// </summary>
         /// <returns>ValidationResult.</returns>
         private ValidationResult SelfValidate()
@@ -709,7 +709,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
 
                     // The IP and MAC lookups can throw, for example on a DNS failure. The catch
                     // below shows that message and the verification view stays hidden.
-                    string iPAddrss = GetIpAddress();
+                    string ipAddress = GetIpAddress();
                     string macId = GetMacAddress();
                     string domain = Environment.UserDomainName;
                     string machineName = Environment.MachineName;
@@ -725,7 +725,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
 
                     // The license is built only after the mail send returns, so a failed send
                     // leaves License unset. The MAC address fills both machineId and macId.
-                    this.License = new LicenseDetails() { name = this.Form.Name, businessEmail = this.Form.BusinessEmail, companyName = this.Form.CompanyName, phoneNumber = this.Form.PhoneNumber, country = this.Form.Country, registrationDate = this.Form.RegistrationDate.ToString(), productGuid = this.Form.ProductGuid, additionalParameters = new additionalParameters { iPAddress = iPAddrss, machineId = macId, macId = macId, domain = domain, MachineName = machineName } };
+                    this.License = new LicenseDetails() { name = this.Form.Name, businessEmail = this.Form.BusinessEmail, companyName = this.Form.CompanyName, phoneNumber = this.Form.PhoneNumber, country = this.Form.Country, registrationDate = this.Form.RegistrationDate.ToString(), productGuid = this.Form.ProductGuid, additionalParameters = new additionalParameters { iPAddress = ipAddress, machineId = macId, macId = macId, domain = domain, MachineName = machineName } };
 
                     // The view switches to verification only when validation passed and the mail
                     // was sent without an exception.
@@ -740,7 +740,6 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
                     this.RaisePropertyChanged("Name");
                     this.RaisePropertyChanged("CompanyEmail");
                     this.RaisePropertyChanged("PhoneNumber");
-                    this.RaisePropertyChanged("CompanyEmail");
                 }
             }
             catch (Exception err)

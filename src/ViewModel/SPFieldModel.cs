@@ -13,7 +13,7 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
     public class SPFieldModel : ViewModelBase
     {
         ObservableCollection<Field> allFields;
-        private Query qry;
+        private Query query;
 
         public SPFieldModel()
         {
@@ -64,14 +64,14 @@ namespace Cyrenex.Apps.CamlBuilder.ViewModel
         {
             get
             {
-                return this.qry;
+                return this.query;
             }
             set
             {
                 // Setting the same query again raises no notification.
-                if (value != this.qry)
+                if (value != this.query)
                 {
-                    this.qry = value;
+                    this.query = value;
 
                     RaisePropertyChanged("Query");
                 }
